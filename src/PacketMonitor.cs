@@ -43,11 +43,14 @@ namespace Chase.IP
             // 65535 is the largest total length an IPv4 header can state, so any datagram fits in
             // one receive.
             buffer = new byte[65535];
-            sock = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.IP);
+            // Receive-all is Windows only. Elsewhere a raw TCP socket receives every TCP datagram
+            // sent to the address, IP header included.
+            bool rcvAll = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            sock = new Socket(AddressFamily.InterNetwork, SocketType.Raw, rcvAll ? ProtocolType.IP : ProtocolType.Tcp);
             sock.Bind(new IPEndPoint(IP, 0));
             // An input value of 1 turns on receive-all, so the socket sees every IPv4 datagram at
             // the interface.
-            sock.IOControl(SIO_RCVALL, BitConverter.GetBytes(1), null);
+            if (rcvAll) sock.IOControl(SIO_RCVALL, BitConverter.GetBytes(1), null);
             sock.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), null);
             // Start returns only after OnReceive has set the event, which happens when the first
             // datagram arrives.
