@@ -467,7 +467,7 @@ namespace Chase.IP
 			this.statistics1.Size = new System.Drawing.Size(582, 0);
 			this.statistics1.TabIndex = 21;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-			this.ClientSize = new System.Drawing.Size(1018, 407);
+			this.ClientSize = new System.Drawing.Size(1018, 700);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.gbStats,
 																		  this.splitter5,
@@ -726,10 +726,9 @@ namespace Chase.IP
 		private void setCountry(DBIP.Country c)
 		{
 			lblCountry.Text = c.Name + " (" + c.Code + ")";	
-			string path = Application.StartupPath + "\\flags\\";
-			// For example, code "DE" gives "<startup>\flags\de.gif". When the file is absent, the
+			// For example, code "DE" gives "<startup>/flags/de.gif". When the file is absent, the
 			// previous flag image stays.
-			path += c.Code.ToLower() + ".gif";
+			string path = Path.Combine(Path.Combine(Application.StartupPath, "flags"), c.Code.ToLower() + ".gif");
 			if(File.Exists(path))
 			{
 				System.Drawing.Bitmap b = new Bitmap(path);
