@@ -46,7 +46,7 @@ namespace Chase.IP
 		public static Country GetCountry(IPAddress IP)
 		{
 			Country country = new Country();
-			string file = Path.Combine(Path.GetDirectoryName(typeof(DBIP).Assembly.Location), "dbip.csv");
+			string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dbip.csv");
 			uint address = ToNumber(IP);
 			foreach(string line in File.ReadAllLines(file))
 			{
