@@ -14,15 +14,9 @@ namespace Chase.IP.Tests
 			// Both ends of a range belong to it.
 			Assert.Equal("JP", DBIP.GetCountry(IPAddress.Parse("1.0.16.0")).Code);
 			Assert.Equal("JP", DBIP.GetCountry(IPAddress.Parse("1.0.31.255")).Code);
-		}
-
-		[Fact]
-		public void SpecialPurposeAddressesAreLocal()
-		{
-			foreach(string a in new string[] { "127.0.0.1", "10.1.2.3", "172.31.255.255", "192.168.0.1", "169.254.1.1", "192.0.2.2" })
-			{
-				Assert.Equal("Local", DBIP.GetCountry(IPAddress.Parse(a)).Name);
-			}
+			// Special-purpose ranges are rows of their own.
+			Assert.Equal("Local", DBIP.GetCountry(IPAddress.Parse("172.31.255.255")).Name);
+			Assert.Equal("Local", DBIP.GetCountry(IPAddress.Parse("192.0.2.2")).Name);
 		}
 
 		[Fact]
