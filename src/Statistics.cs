@@ -18,7 +18,6 @@ namespace Chase.IP.BDVista
 		private PerformanceCounter pcSent;
 		private ArrayList received = new ArrayList();
 		private ArrayList sent = new ArrayList();
-		private string instance = "";
 		private System.Windows.Forms.Timer tSample;
 
 		public Statistics()
@@ -38,7 +37,6 @@ namespace Chase.IP.BDVista
 			Stop();
 			pcReceived	= new PerformanceCounter("Network Interface", "Bytes Received/sec", Instance, ReadOnly);
 			pcSent		= new PerformanceCounter("Network Interface", "Bytes Sent/sec", Instance, ReadOnly);
-			instance	= Instance;
 			received.Clear();
 			sent.Clear();
 			// The first read of a rate counter only sets its starting point.
@@ -78,7 +76,7 @@ namespace Chase.IP.BDVista
 			DrawLine(e.Graphics, Pens.Lime, received, max);
 			DrawLine(e.Graphics, Pens.Red, sent, max);
 
-			string text = instance + "  Received: " + ((float)received[received.Count - 1]).ToString("N0") + " B/s"
+			string text = pcReceived.InstanceName + "  Received: " + ((float)received[received.Count - 1]).ToString("N0") + " B/s"
 				+ "  Sent: " + ((float)sent[sent.Count - 1]).ToString("N0") + " B/s";
 			e.Graphics.DrawString(text, Font, Brushes.White, 2, 2);
 		}
