@@ -63,7 +63,8 @@ namespace Chase.IP
             _running = false;
             try
             {
-                sock.Shutdown(SocketShutdown.Both);
+                // A raw socket has no connection, so Shutdown can throw; Close must run all the same.
+                try { sock.Shutdown(SocketShutdown.Both); } catch (SocketException) { }
                 sock.Close();
                 sock = null;
                 mreRec.Reset();
@@ -81,13 +82,16 @@ namespace Chase.IP
         void OnReceive(IAsyncResult ar)
         {
             // Closing the socket still fires this callback, so these checks stop it before
-            // EndReceive runs on a closed socket.
+            // EndReceive runs on a closed socket. Stop can close and clear sock on another thread
+            // while this runs, so the callback keeps its own reference and ends once it is closed.
+            Socket s = sock;
             if (!_running) return;
-            if (sock == null) return;
-            if (sock.Handle == (IntPtr)0) return;
+            if (s == null) return;
+            if (s.Handle == (IntPtr)0) return;
 
             mreRec.Set();
-            int rcv = sock.EndReceive(ar);
+            int rcv;
+            try { rcv = s.EndReceive(ar); } catch (ObjectDisposedException) { return; }
             // The datagram is copied out because the next BeginReceive reuses the shared buffer.
             byte[] data = new byte[rcv];
             Array.Copy(buffer, 0, data, 0, rcv);
@@ -96,7 +100,8 @@ namespace Chase.IP
             OnPacketReceived(packet);
             packet = null;
 
-            sock.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), null);
+            try { s.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), null); }
+            catch (ObjectDisposedException) { return; }
             mreRec.WaitOne();
         }
     }

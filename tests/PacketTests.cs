@@ -59,6 +59,7 @@ namespace Chase.IP.Tests
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			List<Packet> seen = new List<Packet>();
 			PacketMonitor pm = new PacketMonitor();
+			PacketMonitor again = new PacketMonitor();
 			try
 			{
 				// Start returns once the first datagram has arrived, so traffic runs until it does.
@@ -79,6 +80,14 @@ namespace Chase.IP.Tests
 				Thread.Sleep(200);
 				int count;
 				lock(seen) count = seen.Count;
+				// Capture starts again at once, as the toolbar button does it: the stopped monitor lists none of it.
+				Task<bool> restarted = Task.Run(() => again.Start(ip));
+				sw.Restart();
+				while(!restarted.IsCompleted && sw.Elapsed < TimeSpan.FromSeconds(10))
+				{
+					Connect(ip, port, listener);
+				}
+				Assert.True(restarted.Result);
 				Connect(ip, port, listener);
 				Thread.Sleep(500);
 				lock(seen) Assert.Equal(count, seen.Count);
@@ -86,6 +95,7 @@ namespace Chase.IP.Tests
 			finally
 			{
 				pm.Stop();
+				again.Stop();
 				listener.Stop();
 			}
 		}
