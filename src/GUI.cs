@@ -27,6 +27,7 @@ namespace Chase.IP
 		private System.Windows.Forms.MenuItem mnuShow;
 		private System.Windows.Forms.MenuItem menuItem2;
 		private PacketMonitor pm;
+		private System.Collections.ArrayList monitors = new System.Collections.ArrayList();
 		private System.Windows.Forms.StatusBar statusBar1;
 		private System.Windows.Forms.ListView lvComputers;
 		private System.Windows.Forms.ColumnHeader chName;
@@ -589,7 +590,7 @@ namespace Chase.IP
 				foreach(IPAddress ip in Dns.GetHostByName(Dns.GetHostName()).AddressList)
 				{
 					// One PacketMonitor is created for each local address. The pm field keeps only
-					// the monitor created last.
+					// the monitor created last; monitors keeps each one that started, to stop them all.
 					pm = new PacketMonitor();
 					
 					// The handler is attached only when Start succeeds. The trace line below is
@@ -597,6 +598,7 @@ namespace Chase.IP
 					if(pm.Start(ip))
 					{
 						pm.PacketReceived += new PacketMonitor.d_PacketReceived(pm_PacketReceived);
+						monitors.Add(pm);
 					}
 					twtl.WriteLine("IP MONITOR STARTED: " + ip.ToString());
 				}
@@ -887,11 +889,21 @@ namespace Chase.IP
 					{
 						e.Button.ImageIndex = 3;
 						StartIPMonitor();
+						// With no monitor started nothing is captured, so the button shows idle again.
+						if(monitors.Count == 0)
+						{
+							e.Button.Pushed = false;
+							e.Button.ImageIndex = 2;
+						}
 					}
 					else
 					{
 						e.Button.ImageIndex = 2;
-						pm.Stop();
+						foreach(PacketMonitor m in monitors)
+						{
+							m.Stop();
+						}
+						monitors.Clear();
 						pm = null;
 					}
 					break;
@@ -940,7 +952,11 @@ namespace Chase.IP
 			if(mnuPause.Text == "&Pause")
 			{
 				mnuPause.Text = "&Resume";
-				pm.Stop();
+				foreach(PacketMonitor m in monitors)
+				{
+					m.Stop();
+				}
+				monitors.Clear();
 			}
 			else
 			{		

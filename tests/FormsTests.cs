@@ -26,6 +26,18 @@ namespace Chase.IP.Tests
 		}
 
 		[Fact]
+		public void ReleasingMonitorPacketsWithNoCaptureRunningLeavesItIdle()
+		{
+			using(GUI gui = new GUI())
+			{
+				// Released as after a start that failed before any monitor was made.
+				ToolBarButton button = Helpers.Field<ToolBarButton>(gui, "tbbMonitorPacks");
+				typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Helpers.Field<ToolBar>(gui, "toolBar1"), new object[] { new ToolBarButtonClickEventArgs(button) });
+				Assert.Equal(2, button.ImageIndex);
+			}
+		}
+
+		[Fact]
 		public void BandwidthChartDrawsLoopbackTraffic()
 		{
 			using(Statistics stats = new Statistics())
