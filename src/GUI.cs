@@ -611,11 +611,16 @@ namespace Chase.IP
 		}
 
 		/// <summary>
-		/// Raised by the PacketMonitor, so the UI list is only touched through Invoke, which runs
-		/// addpack and remPack on the form's thread.
+		/// Raised by the PacketMonitor on its capture thread, so the handler first moves itself to
+		/// the form's thread through Invoke: the UI list is read and changed only there.
 		/// </summary>
 		private void pm_PacketReceived(Packet Packet)
 		{
+			if(InvokeRequired)
+			{
+				Invoke(new PacketMonitor.d_PacketReceived(pm_PacketReceived), new Object[] { Packet });
+				return;
+			}
 			ListViewItem lvi	= new ListViewItem();
 			lvi.Tag				= Packet.ToString();
 			lvi.Text			= Packet.SourceAddress.ToString();
@@ -688,7 +693,7 @@ namespace Chase.IP
 		private delegate void d_REmoveAt();
 		/// <summary>
 		/// Runs on a worker thread started from lvPakets_SelectedIndexChanged. The label and flag
-		/// are set through Invoke on setCountry.
+		/// are set on the form's thread, through Invoke.
 		/// </summary>
 		private void ShowIPInfo(Object Lvi)
 		{
@@ -698,8 +703,11 @@ namespace Chase.IP
 			CT = DBIP.GetCountry(IPAddress.Parse(lsvi.Text));
 			if(CT.Name == "Local")
 			{
-				lblCountry.Text = CT.Name;
-				picCountry.Image = null;
+				Invoke(new MethodInvoker(delegate
+				{
+					lblCountry.Text = CT.Name;
+					picCountry.Image = null;
+				}));
 				CT = null;
 				return;
 			}
@@ -717,7 +725,7 @@ namespace Chase.IP
 					twtl.Write("ShowIPInfo: " + ex.Message);
 				}
 
-				picCountry.Image = null;
+				Invoke(new MethodInvoker(delegate { picCountry.Image = null; }));
 			}
 			Object[] Query = { CT };
 			Invoke(new d_CountrySet(this.setCountry),Query);

@@ -38,6 +38,37 @@ namespace Chase.IP.Tests
 		}
 
 		[Fact]
+		public void CountryOfALocalSourceIsSetOnTheFormsThread()
+		{
+			// Mono checks where a control's handle is used only when asked to.
+			Control.CheckForIllegalCrossThreadCalls = true;
+			try
+			{
+				using(GUI gui = new GUI())
+				{
+					Label country = Helpers.Field<Label>(gui, "lblCountry");
+					// The window and both controls exist, as once the window is shown.
+					Assert.All(new Control[] { gui, country, Helpers.Field<PictureBox>(gui, "picCountry") }, c => Assert.NotEqual(IntPtr.Zero, c.Handle));
+					Exception error = null;
+					// As lvPakets_SelectedIndexChanged runs it, on a worker thread.
+					Thread worker = new Thread(() =>
+					{
+						try { typeof(GUI).GetMethod("ShowIPInfo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gui, new object[] { new ListViewItem("127.0.0.1") }); }
+						catch(TargetInvocationException ex) { error = ex.InnerException; }
+					});
+					worker.Start();
+					while(worker.IsAlive) Application.DoEvents();
+					Assert.Null(error);
+					Assert.Equal("Local", country.Text);
+				}
+			}
+			finally
+			{
+				Control.CheckForIllegalCrossThreadCalls = false;
+			}
+		}
+
+		[Fact]
 		public void BandwidthChartDrawsLoopbackTraffic()
 		{
 			using(Statistics stats = new Statistics())
