@@ -252,6 +252,7 @@ namespace Chase.IP
 			this.lvPakets.UseCompatibleStateImageBehavior = false;
 			this.lvPakets.View = System.Windows.Forms.View.Details;
 			this.lvPakets.SelectedIndexChanged += new System.EventHandler(this.lvPakets_SelectedIndexChanged);
+			this.lvPakets.DoubleClick += new System.EventHandler(this.lvPakets_DoubleClick);
 			this.lvPakets.MouseMove += new System.Windows.Forms.MouseEventHandler(this.lvPakets_MouseMove);
 			this.chSourceIP.Text = "Source IP";
 			this.chSourceIP.Width = 114;
@@ -408,6 +409,7 @@ namespace Chase.IP
 			this.btnClear.Size = new System.Drawing.Size(48, 16);
 			this.btnClear.TabIndex = 12;
 			this.btnClear.Text = "Clear";
+			this.btnClear.Click += new System.EventHandler(this.btnClear_Click);
 			this.lblCountry.Font = new System.Drawing.Font("Arial", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.lblCountry.Location = new System.Drawing.Point(8, 184);
 			this.lblCountry.Name = "lblCountry";
@@ -502,7 +504,7 @@ namespace Chase.IP
 		#endregion
 		#region MAIN
 	
-		[MTAThread]
+		[STAThread]
 		static void Main()
 		{
 			Application.Run(new GUI());
@@ -543,6 +545,7 @@ namespace Chase.IP
 			Lan.Computer[] comps = l.Computers;
 
 			lvComputers.Items.Clear();
+			locallist = "";
 			// An empty result is labelled as needing NetBIOS instead of being treated as an error.
 			if(comps.Length > 0)
 			{
@@ -737,12 +740,14 @@ namespace Chase.IP
 		{
 			lblCountry.Text = c.Name + " (" + c.Code + ")";	
 			// For example, code "DE" gives "<startup>/flags/de.gif". When the file is absent, the
-			// previous flag image stays.
+			// previous flag image stays. A flag that is replaced is disposed, which frees its file.
 			string path = Path.Combine(Path.Combine(Application.StartupPath, "flags"), c.Code.ToLower() + ".gif");
 			if(File.Exists(path))
 			{
 				System.Drawing.Bitmap b = new Bitmap(path);
+				Image old = picCountry.Image;
 				picCountry.Image = b;
+				if(old != null) old.Dispose();
 				toolTip1.SetToolTip(picCountry,c.Name);
 			}
 			
