@@ -37,6 +37,8 @@ namespace Chase.IP
 				sb.Append(ss.ReadToEnd());
 			}
 			string str = sb.ToString();
+			p.WaitForExit();
+			p.Close();
 
 			string[] ss1 = str.Split('\r', '\n');
 
@@ -76,16 +78,16 @@ namespace Chase.IP
 					for(int j = 0; j < domains.Count;j++)
 					{
 						fi = domains.Item(j);
-						f = shell.NameSpace(fi.GetFolder);
+						Shell32.Folder workGroupFolder = shell.NameSpace(fi.GetFolder);
 
 						string WorkGroup	= fi.Name;
 
-						Shell32.FolderItems computers = f.Items();
+						Shell32.FolderItems computers = workGroupFolder.Items();
 						for(int k=0; k < computers.Count;k++)
 						{
 							
 							fi = computers.Item(k);
-							f = shell.NameSpace(fi.GetFolder);
+							shell.NameSpace(fi.GetFolder);
 
 							Computer computer = new Computer();
 
