@@ -614,6 +614,18 @@ namespace Chase.IP
 		}
 
 		/// <summary>
+		/// Stops every monitor that StartIPMonitor started.
+		/// </summary>
+		private void StopIPMonitor()
+		{
+			foreach(PacketMonitor m in monitors)
+			{
+				m.Stop();
+			}
+			monitors.Clear();
+		}
+
+		/// <summary>
 		/// Raised by the PacketMonitor on its capture thread, so the handler first moves itself to
 		/// the form's thread through Invoke: the UI list is read and changed only there.
 		/// </summary>
@@ -912,11 +924,7 @@ namespace Chase.IP
 					else
 					{
 						e.Button.ImageIndex = 2;
-						foreach(PacketMonitor m in monitors)
-						{
-							m.Stop();
-						}
-						monitors.Clear();
+						StopIPMonitor();
 						pm = null;
 					}
 					break;
@@ -965,11 +973,7 @@ namespace Chase.IP
 			if(mnuPause.Text == "&Pause")
 			{
 				mnuPause.Text = "&Resume";
-				foreach(PacketMonitor m in monitors)
-				{
-					m.Stop();
-				}
-				monitors.Clear();
+				StopIPMonitor();
 			}
 			else
 			{		
