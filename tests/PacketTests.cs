@@ -62,14 +62,7 @@ namespace Chase.IP.Tests
 			PacketMonitor again = new PacketMonitor();
 			try
 			{
-				// Start returns once the first datagram has arrived, so traffic runs until it does.
-				Task<bool> started = Task.Run(() => pm.Start(ip));
-				Stopwatch sw = Stopwatch.StartNew();
-				while(!started.IsCompleted && sw.Elapsed < TimeSpan.FromSeconds(10))
-				{
-					Connect(ip, port, listener);
-				}
-				Assert.True(started.Result);
+				Assert.True(Start(pm, ip, port, listener));
 				pm.PacketReceived += p => { lock(seen) seen.Add(p); };
 
 				Connect(ip, port, listener);
@@ -81,13 +74,7 @@ namespace Chase.IP.Tests
 				int count;
 				lock(seen) count = seen.Count;
 				// Capture starts again at once, as the toolbar button does it: the stopped monitor lists none of it.
-				Task<bool> restarted = Task.Run(() => again.Start(ip));
-				sw.Restart();
-				while(!restarted.IsCompleted && sw.Elapsed < TimeSpan.FromSeconds(10))
-				{
-					Connect(ip, port, listener);
-				}
-				Assert.True(restarted.Result);
+				Assert.True(Start(again, ip, port, listener));
 				Connect(ip, port, listener);
 				Thread.Sleep(500);
 				lock(seen) Assert.Equal(count, seen.Count);
@@ -98,6 +85,18 @@ namespace Chase.IP.Tests
 				again.Stop();
 				listener.Stop();
 			}
+		}
+
+		/// <summary>Start returns once the first datagram has arrived, so traffic runs until it does.</summary>
+		static bool Start(PacketMonitor pm, IPAddress ip, int port, TcpListener listener)
+		{
+			Task<bool> started = Task.Run(() => pm.Start(ip));
+			Stopwatch sw = Stopwatch.StartNew();
+			while(!started.IsCompleted && sw.Elapsed < TimeSpan.FromSeconds(10))
+			{
+				Connect(ip, port, listener);
+			}
+			return started.Result;
 		}
 
 		static void Connect(IPAddress ip, int port, TcpListener listener)
