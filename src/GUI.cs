@@ -25,7 +25,7 @@ namespace Chase.IP
 		private System.Windows.Forms.ToolTip toolTip1;
 		private System.Windows.Forms.ContextMenu cmTray;
 		private System.Windows.Forms.MenuItem mnuShow;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem mnuExit;
 		private PacketMonitor pm;
 		private System.Collections.ArrayList monitors = new System.Collections.ArrayList();
 		private System.Windows.Forms.StatusBar statusBar1;
@@ -37,14 +37,14 @@ namespace Chase.IP
 		private System.Windows.Forms.ColumnHeader chMac;
 		private System.Windows.Forms.GroupBox gpNetBios;
 		private System.Windows.Forms.MainMenu mainMenu1;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem3;
+		private System.Windows.Forms.MenuItem mnuFile;
+		private System.Windows.Forms.MenuItem mnuSaveSession;
 		private System.Windows.Forms.MenuItem mnuAbout;
 		private System.Windows.Forms.MenuItem mnuDonate;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem mnuEmail;
 		private System.Windows.Forms.Splitter splitter1;
 		private System.Windows.Forms.ToolBar toolBar1;
-		private System.Windows.Forms.MenuItem menuItem7;
+		private System.Windows.Forms.MenuItem mnuHelp;
 		private System.Windows.Forms.MenuItem mnuSelectNic;
 		private System.Windows.Forms.GroupBox gpSniffer;
 		private System.Windows.Forms.ListView lvPakets;
@@ -118,7 +118,7 @@ namespace Chase.IP
 			this.cmTray = new System.Windows.Forms.ContextMenu();
 			this.mnuBandwidthMonitor = new System.Windows.Forms.MenuItem();
 			this.mnuShow = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.mnuExit = new System.Windows.Forms.MenuItem();
 			this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
 			this.lvComputers = new System.Windows.Forms.ListView();
 			this.chName = new System.Windows.Forms.ColumnHeader();
@@ -143,15 +143,15 @@ namespace Chase.IP
 			this.statusBar1 = new System.Windows.Forms.StatusBar();
 			this.gpNetBios = new System.Windows.Forms.GroupBox();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu(this.components);
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.mnuFile = new System.Windows.Forms.MenuItem();
 			this.mnuDonate = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
+			this.mnuSaveSession = new System.Windows.Forms.MenuItem();
 			this.mnuMonitor = new System.Windows.Forms.MenuItem();
 			this.mnuSelectNic = new System.Windows.Forms.MenuItem();
 			this.mnuMonitorPacks = new System.Windows.Forms.MenuItem();
-			this.menuItem7 = new System.Windows.Forms.MenuItem();
+			this.mnuHelp = new System.Windows.Forms.MenuItem();
 			this.mnuAbout = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.mnuEmail = new System.Windows.Forms.MenuItem();
 			this.splitter1 = new System.Windows.Forms.Splitter();
 			this.toolBar1 = new System.Windows.Forms.ToolBar();
 			this.tbbInfo = new System.Windows.Forms.ToolBarButton();
@@ -192,7 +192,7 @@ namespace Chase.IP
 			this.cmTray.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																				   this.mnuBandwidthMonitor,
 																				   this.mnuShow,
-																				   this.menuItem2});
+																				   this.mnuExit});
 			this.mnuBandwidthMonitor.Index = 0;
 			this.mnuBandwidthMonitor.Text = "&Bandwidth Monitor";
 			this.mnuBandwidthMonitor.Visible = false;
@@ -200,9 +200,9 @@ namespace Chase.IP
 			this.mnuShow.Index = 1;
 			this.mnuShow.Text = "&Chase IP";
 			this.mnuShow.Click += new System.EventHandler(this.mnuShow_Click);
-			this.menuItem2.Index = 2;
-			this.menuItem2.Text = "&Exit";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.mnuExit.Index = 2;
+			this.mnuExit.Text = "&Exit";
+			this.mnuExit.Click += new System.EventHandler(this.mnuExit_Click);
 			this.lvComputers.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
 																						  this.chName,
 																						  this.chAlias,
@@ -313,22 +313,22 @@ namespace Chase.IP
 			this.gpNetBios.TabStop = false;
 			this.gpNetBios.Text = "Refreshing Lan";
 			this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuItem1,
+																					  this.mnuFile,
 																					  this.mnuMonitor,
-																					  this.menuItem7});
-			this.menuItem1.Index = 0;
-			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					  this.mnuHelp});
+			this.mnuFile.Index = 0;
+			this.mnuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.mnuDonate,
-																					  this.menuItem3});
-			this.menuItem1.Text = "&File";
-			this.menuItem1.Visible = false;
+																					  this.mnuSaveSession});
+			this.mnuFile.Text = "&File";
+			this.mnuFile.Visible = false;
 			this.mnuDonate.Index = 0;
 			this.mnuDonate.Text = "&Donate";
 			this.mnuDonate.Click += new System.EventHandler(this.mnuDonate_Click);
-			this.menuItem3.Index = 1;
-			this.menuItem3.Text = "&Save Session RX && TX";
-			this.menuItem3.Visible = false;
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+			this.mnuSaveSession.Index = 1;
+			this.mnuSaveSession.Text = "&Save Session RX && TX";
+			this.mnuSaveSession.Visible = false;
+			this.mnuSaveSession.Click += new System.EventHandler(this.mnuSaveSession_Click);
 			this.mnuMonitor.Index = 1;
 			this.mnuMonitor.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					   this.mnuSelectNic,
@@ -344,17 +344,17 @@ namespace Chase.IP
 			this.mnuMonitorPacks.Text = "&Packets";
 			this.mnuMonitorPacks.Select += new System.EventHandler(this.mnuMonitorPacks_Select);
 			this.mnuMonitorPacks.Click += new System.EventHandler(this.mnuMonitorPacks_Click);
-			this.menuItem7.Index = 2;
-			this.menuItem7.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.mnuHelp.Index = 2;
+			this.mnuHelp.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.mnuAbout,
-																					  this.menuItem4});
-			this.menuItem7.Text = "&Help";
+																					  this.mnuEmail});
+			this.mnuHelp.Text = "&Help";
 			this.mnuAbout.Index = 0;
 			this.mnuAbout.Text = "&About";
 			this.mnuAbout.Click += new System.EventHandler(this.mnuAbout_Click);
-			this.menuItem4.Index = 1;
-			this.menuItem4.Text = "&Email Alex";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.mnuEmail.Index = 1;
+			this.mnuEmail.Text = "&Email Alex";
+			this.mnuEmail.Click += new System.EventHandler(this.mnuEmail_Click);
 			this.splitter1.BackColor = System.Drawing.Color.Green;
 			this.splitter1.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.splitter1.Location = new System.Drawing.Point(0, 236);
@@ -769,7 +769,7 @@ namespace Chase.IP
 		{
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void mnuExit_Click(object sender, System.EventArgs e)
 		{
 			Close();
 		}
@@ -858,7 +858,7 @@ namespace Chase.IP
 			abt.ShowDialog();
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void mnuEmail_Click(object sender, System.EventArgs e)
 		{
 			System.Diagnostics.Process x = new System.Diagnostics.Process();
 			x.StartInfo = new System.Diagnostics.ProcessStartInfo("mailto:alex@vendor.example");
@@ -989,7 +989,7 @@ namespace Chase.IP
 			vp.Show();
 		}
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void mnuSaveSession_Click(object sender, System.EventArgs e)
 		{
 		}
 	}
