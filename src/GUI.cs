@@ -821,13 +821,13 @@ namespace Chase.IP
 				// The loopback counter instance is left out of both adapter menus.
 				if(Instance == "MS TCP Loopback interface") continue;
 				
-				MenuItem mnuClosed = mnuSelectNic.MenuItems.Add(Instance);
-				mnuClosed.RadioCheck = true;
-				mnuClosed.Click += new System.EventHandler(this.GUI_Click);
+				MenuItem mnuSelectNicItem = mnuSelectNic.MenuItems.Add(Instance);
+				mnuSelectNicItem.RadioCheck = true;
+				mnuSelectNicItem.Click += new System.EventHandler(this.mnuSelectNicItem_Click);
 
-				MenuItem tbb = cmNics.MenuItems.Add(Instance);
-				tbb.RadioCheck = true;
-				tbb.Click += new System.EventHandler(this.GUI_Select);
+				MenuItem cmNicsItem = cmNics.MenuItems.Add(Instance);
+				cmNicsItem.RadioCheck = true;
+				cmNicsItem.Click += new System.EventHandler(this.cmNicsItem_Click);
 			}
 		}
 
@@ -865,7 +865,7 @@ namespace Chase.IP
 			x.Start();
 		}
 
-		private void GUI_Click(object sender, System.EventArgs e)
+		private void mnuSelectNicItem_Click(object sender, System.EventArgs e)
 		{
 			MenuItem mi = (MenuItem)sender;
 			// mnuSelectNic and cmNics are filled in the same order in StartBandwidthMonitor, so an
@@ -933,7 +933,7 @@ namespace Chase.IP
 
 
 
-		private void GUI_Select(object sender, System.EventArgs e)
+		private void cmNicsItem_Click(object sender, System.EventArgs e)
 		{
 			MenuItem mi = (MenuItem)sender;
 			if(mi.Checked)
