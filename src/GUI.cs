@@ -648,8 +648,7 @@ namespace Chase.IP
 			
 			if(!lvPakets.Items.Contains(lvi))
 			{
-				Object[] Query = { lvi };
-				Invoke(new d_AddPacket(this.addpack),Query);
+				Invoke(new d_AddPacket(this.addpack), new Object[] { lvi });
 			}
 
 			// The list is capped near 500 rows by dropping the last row. Because lvPakets sorts
@@ -714,8 +713,7 @@ namespace Chase.IP
 		{
 			ListViewItem lsvi = (ListViewItem)Lvi;
 
-			DBIP.Country CT = new DBIP.Country();
-			CT = DBIP.GetCountry(IPAddress.Parse(lsvi.Text));
+			DBIP.Country CT = DBIP.GetCountry(IPAddress.Parse(lsvi.Text));
 			if(CT.Name == "Local")
 			{
 				Invoke(new MethodInvoker(delegate
@@ -742,8 +740,7 @@ namespace Chase.IP
 
 				Invoke(new MethodInvoker(delegate { picCountry.Image = null; }));
 			}
-			Object[] Query = { CT };
-			Invoke(new d_CountrySet(this.setCountry),Query);
+			Invoke(new d_CountrySet(this.setCountry), new Object[] { CT });
 
 
 		}
