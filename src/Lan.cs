@@ -10,7 +10,7 @@ namespace Chase.IP
 {
 	public class Lan
 	{
-		ArrayList arcs = new ArrayList();
+		ArrayList computerList = new ArrayList();
 		
 		/// <summary>
 		/// Runs "arp -a" once per call and scans its text; returns the first token after the
@@ -18,37 +18,35 @@ namespace Chase.IP
 		/// </summary>
 		private string getMac(IPAddress IP)
 		{
-			string s = "-a";
 			Process p = new Process();
 			ProcessStartInfo pi = new ProcessStartInfo();
 			pi.UseShellExecute = false;
 			pi.FileName = "arp";
-			pi.Arguments = s;
+			pi.Arguments = "-a";
 			pi.RedirectStandardOutput = true;
 			p.StartInfo = pi;
 			p.StartInfo.CreateNoWindow = true;
 			p.Start();
 
-			StreamReader ss = p.StandardOutput;
+			StreamReader output = p.StandardOutput;
 			StringBuilder sb = new StringBuilder();
 
-			while(ss.Peek()>-1)
+			while(output.Peek()>-1)
 			{
-				sb.Append(ss.ReadToEnd());
+				sb.Append(output.ReadToEnd());
 			}
-			string str = sb.ToString();
+			string text = sb.ToString();
 			p.WaitForExit();
 			p.Close();
 
-			string[] ss1 = str.Split('\r', '\n');
+			string[] lines = text.Split('\r', '\n');
 
-			foreach(string sss1 in ss1)
+			foreach(string line in lines)
 			{
-				if(!sss1.Trim().StartsWith("Interface") && !sss1.Trim().StartsWith("Internet") && sss1.IndexOf(IP.ToString())>0 && sss1.Trim().Split(' ')[0] == IP.ToString())
+				if(!line.Trim().StartsWith("Interface") && !line.Trim().StartsWith("Internet") && line.IndexOf(IP.ToString())>0 && line.Trim().Split(' ')[0] == IP.ToString())
 				{
-					string tmpStr = sss1.Replace(IP.ToString(),"");
-					tmpStr = tmpStr.Trim().Split(' ')[0];
-					string mac = tmpStr;
+					string mac = line.Replace(IP.ToString(),"");
+					mac = mac.Trim().Split(' ')[0];
 					return mac;
 				}
 			}
@@ -111,7 +109,7 @@ namespace Chase.IP
 							}
 							catch
 							{
-								computer.IPAddress	= IPAddress.Parse("0.0.0.0");
+								computer.IPAddress	= IPAddress.Any;
 							}
 
 							computer.WorkGroup	= WorkGroup; 
@@ -145,12 +143,10 @@ namespace Chase.IP
 			get
 			{
 				// Returns a fresh array, so callers cannot alter the internal list through it.
-				Computer[] coms = new Computer[arcs.Count];
-				for(int i = 0; i < arcs.Count; i ++)
+				Computer[] coms = new Computer[computerList.Count];
+				for(int i = 0; i < computerList.Count; i ++)
 				{
-					Computer temp = (Computer)arcs[i];
-			
-					coms[i] = temp;
+					coms[i] = (Computer)computerList[i];
 				}
 				return coms;
 			}
@@ -158,12 +154,12 @@ namespace Chase.IP
 
 		private void Add(Computer Computer)
 		{
-			arcs.Add(Computer);
+			computerList.Add(Computer);
 		}
 		
 		private void RemoveAll()
 		{
-			arcs.Clear();
+			computerList.Clear();
 		}
 
 		public class Computer
