@@ -564,7 +564,7 @@ namespace Chase.IP
 				lvi	= new ListViewItem();
 				lvi.Text = comps[i].Name;
 				lvi.SubItems.Add(comps[i].Alias);
-				if(comps[i].IPAddress.ToString() == "0.0.0.0")
+				if(comps[i].IPAddress.Equals(IPAddress.Any))
 				{
 					lvi.SubItems.Add("OffLine");
 				}

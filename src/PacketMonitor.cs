@@ -38,7 +38,7 @@ namespace Chase.IP
         {
             _running = true;
             
-            if ( IP.ToString() == "127.0.0.1" ) return false;
+            if ( IP.Equals(IPAddress.Loopback) ) return false;
 
             // 65535 is the largest total length an IPv4 header can state, so any datagram fits in
             // one receive.
@@ -87,7 +87,7 @@ namespace Chase.IP
             Socket s = sock;
             if (!_running) return;
             if (s == null) return;
-            if (s.Handle == (IntPtr)0) return;
+            if (s.Handle == IntPtr.Zero) return;
 
             mreRec.Set();
             int rcv;
