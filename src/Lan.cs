@@ -85,7 +85,6 @@ namespace Chase.IP
 						{
 							
 							fi = computers.Item(k);
-							shell.NameSpace(fi.GetFolder);
 
 							Computer computer = new Computer();
 
